@@ -18,6 +18,8 @@ namespace NORLETO.Axiom.Devices.Discovery
     using System.Threading;
     using System.Windows.Forms;
 
+    public delegate void DeviceDetectedDelegate(IPDevice ipDevice);
+
     public class LocalUdpListener
     {
         #region Fields

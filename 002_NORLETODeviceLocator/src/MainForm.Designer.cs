@@ -275,24 +275,24 @@ namespace NORLETO.Device.Locator
             this.PerformLayout();
         }
 
-        private System.Windows.Forms.DataGridView dataGridView1;
+        protected System.Windows.Forms.DataGridView dataGridView1;
         private System.Windows.Forms.MenuStrip menuStrip1;
         private System.Windows.Forms.ToolStripMenuItem fileToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem exitToolStripMenuItem;
-        private System.Windows.Forms.GroupBox groupBox1;
+        protected System.Windows.Forms.GroupBox groupBox1;
         private System.Windows.Forms.Label lblIP;
-        private System.Windows.Forms.Button button1;
-        private System.Windows.Forms.RadioButton rbSearchSingleDevice;
-        private System.Windows.Forms.RadioButton rbAllNetworks;
+        protected System.Windows.Forms.Button button1;
+        protected System.Windows.Forms.RadioButton rbSearchSingleDevice;
+        protected System.Windows.Forms.RadioButton rbAllNetworks;
         private System.Windows.Forms.TextBox textBox1;
         private System.Windows.Forms.ToolTip toolTip1;
-        private System.Windows.Forms.ComboBox cboNetwork;
+        protected System.Windows.Forms.ComboBox cboNetwork;
         private System.Windows.Forms.TabControl tabControl1;
         private System.Windows.Forms.TabPage tabPage1;
         private System.Windows.Forms.TabPage tabPage2;
         private System.Windows.Forms.DataGridView dgvOtherDevices;
-        private System.Windows.Forms.CheckBox chkOtherDevices;
-        private System.Windows.Forms.CheckBox chkNorletoDevices;
+        protected System.Windows.Forms.CheckBox chkOtherDevices;
+        protected System.Windows.Forms.CheckBox chkNorletoDevices;
         private System.Windows.Forms.ToolStripMenuItem logWindowToolStripMenuItem;
         private System.Windows.Forms.Timer timer1;
     }

@@ -14,7 +14,9 @@ namespace NORLETO.Device.Locator
 {
     public partial class MainForm : Form
     {
-        private List<LocalUdpListener> mUdpListeners = new List<LocalUdpListener>();
+        private delegate void UpdateDataGridViewDelegate(IPDevice ipDevice);
+
+        protected List<LocalUdpListener> mUdpListeners = new List<LocalUdpListener>();
         private List<NetworkCard> mNetworkCards;
 
         public MainForm()
@@ -175,7 +177,7 @@ namespace NORLETO.Device.Locator
             }
         }
 
-        void dataGridView1_CellClick(object sender, DataGridViewCellEventArgs e)
+        protected virtual void dataGridView1_CellClick(object sender, DataGridViewCellEventArgs e)
         {
             try
             {
@@ -193,6 +195,15 @@ namespace NORLETO.Device.Locator
                             break;
                         case eDeviceType.Norleto3System:
                             windows = new Norleto3DeviceWindow();
+                            break;
+                        case eDeviceType.Norleto5:
+                            windows = new Norleto5DeviceWindow();
+                            break;
+                        case eDeviceType.Norleto6:
+                            windows = new Norleto6DeviceWindow();
+                            break;
+                        case eDeviceType.Norleto7:
+                            windows = new Norleto7DeviceWindow();
                             break;
                         default:
                             windows = new IPDeviceWindow();
@@ -431,7 +442,7 @@ namespace NORLETO.Device.Locator
             Start();
         }
 
-        private void Start()
+        protected virtual void Start()
         {
             // DoEvents lets the cleared grid repaint before the sleeps below block the UI thread.
             dataGridView1.Rows.Clear();
@@ -470,7 +481,7 @@ namespace NORLETO.Device.Locator
         /// The address must have exactly four parts, each parsing as a byte (0 to 255). A null
         /// string throws inside the try and gives false.
         /// </summary>
-        private static bool IsValidIP(string ip)
+        protected static bool IsValidIP(string ip)
         {
             try
             {
@@ -495,7 +506,7 @@ namespace NORLETO.Device.Locator
         /// Octets are compared as text, so 010 does not match 10. Input with fewer than three
         /// parts, or a null string, returns null.
         /// </summary>
-        private LocalUdpListener GetListener(string ip)
+        protected LocalUdpListener GetListener(string ip)
         {
             try
             {
@@ -608,7 +619,7 @@ namespace NORLETO.Device.Locator
             button1.Enabled = chkOtherDevices.Checked || chkNorletoDevices.Checked;
         }
 
-        private void BroadcastMessage(LocalUdpListener udp, string destinationIp)
+        protected virtual void BroadcastMessage(LocalUdpListener udp, string destinationIp)
         {
             // These sleeps run on the UI thread. With both boxes checked, each listener waits 600
             // ms, so two network cards freeze the form for about 1.2 s plus the 20 ms after start.
@@ -628,7 +639,7 @@ namespace NORLETO.Device.Locator
             }
         }
 
-        private void BroadcastMessage(LocalUdpListener udp, eDeviceType deviceType, string destinationIp)
+        protected virtual void BroadcastMessage(LocalUdpListener udp, eDeviceType deviceType, string destinationIp)
         {
             byte[] command;
             switch (deviceType)

@@ -88,6 +88,7 @@ namespace NORLETO.Device.Locator
         {
             try
             {
+                base.BroadcastMessage(udp, e, destinationIp);
             }
             catch (System.Exception exp)
             {
@@ -137,7 +138,7 @@ namespace NORLETO.Device.Locator
                             {
                                 try
                                 {
-                                    System.Console.WriteLine("2015.07.03 - send to ports 5050 - 5053 for NORLETO3 protocol");
+                                    udp.Send(null, configForm.Device.GenerateCommandData());
                                 }
                                 catch (System.Exception exp)
                                 {
@@ -147,7 +148,7 @@ namespace NORLETO.Device.Locator
                         }
                         else
                         {
-                            System.Console.WriteLine("2015.07.03 - send to ports 5050 - 5053 for NORLETO3 protocol");
+                            udpListener.Send(null, configForm.Device.GenerateCommandData());
                         }
 
                         // The edited address goes to NewIP and IP is set back, so the device is

@@ -1,44 +1,72 @@
+using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace NORLETO.Axiom.Devices.Discovery.Protocols
 {
     /// <summary>
     /// One implementation per device type reads fields from a 512-byte discovery reply and builds
-    /// the command buffer sent back to that device type.
+    /// the command buffer sent back to that device type. The virtual members read fields that only
+    /// newer device types carry; a device without the field reads as zero, empty or false.
     /// </summary>
-    public interface IProtocol 
+    public abstract class IProtocol 
     {
-        byte[] GetCommandResponseBuffer();
-        byte[] GetDeviceResponseBuffer(byte[] arr);
+        public abstract byte[] GetCommandResponseBuffer();
+        public abstract byte[] GetDeviceResponseBuffer(byte[] arr);
         /// <summary>
         /// The offset argument is chosen by the caller; IPDevice always passes 4.
         /// </summary>
-        byte[] GetResponseCode(byte[] arr, int offset);
-        string GetDeviceName(byte[] arr);
-        string GetLocation(byte[] arr);
-        string GetModelName(byte[] arr);
-        string GetIpAddress(byte[] arr);
-        int GetIntFromIPAddress(byte[] arr);
-        string GetSubnetMask(byte[] arr);
-        int GetIntSubnetMask(byte[] arr);
-        string GetGateway(byte[] arr);
-        int GetIntGateway(byte[] arr);
-        string GetMacAddress(byte[] arr);
-        int GetIntMacAddress(byte[] arr);
-        byte[] GetMacBytes(byte[] arr);
-        string GetManagementIP(byte[] arr);
-        int GetIntManagement(byte[] arr);
-        string GetPassword(byte[] arr);
-        int GetHostPort(byte[] arr);
-        int GetLifBaudrate(byte[] arr);
-        int GetLifPort(byte[] arr);
-        byte[] GetApplicationBytes(byte[] arr);
-        bool GetSecureMode(byte[] arr);
+        public abstract byte[] GetResponseCode(byte[] arr, int offset);
+        public abstract string GetDeviceName(byte[] arr);
+        public abstract string GetLocation(byte[] arr);
+        public abstract string GetModelName(byte[] arr);
+        public abstract string GetIpAddress(byte[] arr);
+        public abstract int GetIntFromIPAddress(byte[] arr);
+        public abstract string GetSubnetMask(byte[] arr);
+        public abstract int GetIntSubnetMask(byte[] arr);
+        public abstract string GetGateway(byte[] arr);
+        public abstract int GetIntGateway(byte[] arr);
+        public abstract string GetMacAddress(byte[] arr);
+        public abstract int GetIntMacAddress(byte[] arr);
+        public abstract byte[] GetMacBytes(byte[] arr);
+        public abstract string GetManagementIP(byte[] arr);
+        public abstract int GetIntManagement(byte[] arr);
+        public abstract string GetPassword(byte[] arr);
+        public abstract int GetHostPort(byte[] arr);
+        public abstract int GetLifBaudrate(byte[] arr);
+        public abstract int GetLifPort(byte[] arr);
+        public abstract byte[] GetApplicationBytes(byte[] arr);
+        public abstract bool GetSecureMode(byte[] arr);
         /// <summary>
         /// Each inner list is turned into one element of IPDevice.ApplicationsList.
         /// </summary>
-        List<List<string>> GetRs485Apps(byte[] arr);
-        byte[] GenerateCommandData(IPDevice dev);
+        public abstract List<List<string>> GetRs485Apps(byte[] arr);
+        public abstract byte[] GenerateCommandData(IPDevice dev);
+
+        public virtual byte[] Decrypt(byte[] buffer) { return buffer; }
+        internal virtual byte GetAesState(byte[] arr) { return 0; }
+        internal virtual byte[] GetDnsIp(byte[] arr) { return new byte[4]; }
+        internal virtual bool GetDHCP(byte[] arr) { return false; }
+        internal virtual bool GetDNS(byte[] arr) { return false; }
+        internal virtual bool GetENET(byte[] arr) { return false; }
+        internal virtual byte[] GetDnsUpdate(byte[] arr) { return new byte[32]; }
+        internal virtual string GetCustomerKey(byte[] arr) { return ""; }
+        internal virtual byte GetIsAliveState(byte[] arr) { return 0; }
+        internal virtual int GetIsAlivePort(byte[] arr) { return 0; }
+        internal virtual byte[] GetIsAliveIp(byte[] arr) { return new byte[4]; }
+        internal virtual byte GetIsAliveMode(byte[] arr) { return 0; }
+        internal virtual string GetIsAliveDomain(byte[] arr) { return ""; }
+        internal virtual bool GetTwoDoorAccessControl(byte[] arr) { return false; }
+        internal virtual byte[] GetRSIConfig(byte[] arr) { return new byte[16]; }
+        internal virtual byte GetNumOfRSIHubs(byte[] arr) { return 0; }
+
+        /// <summary>
+        /// The newest device type this library reads and commands, taken from eDeviceType.
+        /// </summary>
+        public static string FirmwareVersion()
+        {
+            return Enum.GetValues(typeof(eDeviceType)).Cast<eDeviceType>().Max().ToString();
+        }
     }
 }
 
@@ -50,7 +78,8 @@ namespace NORLETO.Axiom.Devices.Discovery
     /// </summary>
     public enum eDeviceType 
     {
-        Chiyu = 0,Norleto=1,Norleto2=2,Norleto3=3
+        Chiyu = 0,Norleto=1,Norleto2=2,Norleto3=3,Norleto4=4,Norleto5=5,Norleto6=6,Norleto7=7,
+        Others = Chiyu, Norleto2System = Norleto2, Norleto3System = Norleto3
     }
     public enum CommandParameterNames 
     {

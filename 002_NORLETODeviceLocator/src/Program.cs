@@ -1,0 +1,26 @@
+using System;
+using System.Windows.Forms;
+
+namespace NORLETO.Device.Locator
+{
+    static class Program
+    {
+        [STAThread]
+        static void Main()
+        {
+            Application.EnableVisualStyles();
+            Application.SetCompatibleTextRenderingDefault(false);
+            Application.Run(new MainForm());
+        }
+
+        /// <summary>
+        /// Four dotted parts, each a number from 0 to 255.
+        /// </summary>
+        public static bool IsValidIpAddress(string ip)
+        {
+            string[] parts = (ip ?? "").Split('.');
+            byte part;
+            return parts.Length == 4 && Array.TrueForAll(parts, p => byte.TryParse(p, out part));
+        }
+    }
+}
