@@ -481,7 +481,7 @@ namespace NORLETO.Device.Locator
         /// The address must have exactly four parts, each parsing as a byte (0 to 255). A null
         /// string throws inside the try and gives false.
         /// </summary>
-        protected static bool IsValidIP(string ip)
+        protected internal static bool IsValidIP(string ip)
         {
             try
             {

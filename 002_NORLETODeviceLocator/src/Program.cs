@@ -14,13 +14,11 @@ namespace NORLETO.Device.Locator
         }
 
         /// <summary>
-        /// Four dotted parts, each a number from 0 to 255.
+        /// Four dotted parts, each a number from 0 to 255, as MainForm checks a typed address.
         /// </summary>
         public static bool IsValidIpAddress(string ip)
         {
-            string[] parts = (ip ?? "").Split('.');
-            byte part;
-            return parts.Length == 4 && Array.TrueForAll(parts, p => byte.TryParse(p, out part));
+            return MainForm.IsValidIP(ip);
         }
     }
 }
