@@ -183,10 +183,10 @@ namespace NORLETO.Device.Locator
             {
                 if (e.ColumnIndex == 8)
                 {
-                    IPDevice device = IPDevice.Copy((IPDevice)dataGridView1.SelectedRows[0].Tag);
+                    IPDevice device = IPDevice.Copy((IPDevice)dataGridView1.Rows[e.RowIndex].Tag);
                     // A device without an IP falls back to the text of the IP Address column.
                     if (string.IsNullOrEmpty(device.IP))
-                        device.IP = dataGridView1.SelectedRows[0].Cells[4].Value.ToString();
+                        device.IP = dataGridView1.Rows[e.RowIndex].Cells[4].Value.ToString();
                     IPDeviceWindow windows;
                     switch (device.DeviceType)
                     {

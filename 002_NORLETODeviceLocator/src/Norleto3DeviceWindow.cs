@@ -5,16 +5,14 @@ using System.Windows.Forms;
 namespace NORLETO.Device.Locator
 {
     /// <summary>
-    /// Adds what NORLETO3 commands carry: the management IP, DHCP, DNS, ENET and secure mode.
+    /// Adds what NORLETO3 commands carry: DHCP, DNS, ENET and secure mode.
     /// </summary>
     public class Norleto3DeviceWindow : Norleto2DeviceWindow
     {
-        protected TextBox txtManagementIP;
         protected CheckBox chkDHCP, chkDNS, chkENET, chkSecureMode;
 
         public Norleto3DeviceWindow()
         {
-            txtManagementIP = AddTextBox("Management IP", 376);
             chkDHCP = AddCheckBox("DHCP", 9);
             chkDNS = AddCheckBox("DNS", 70);
             chkENET = AddCheckBox("ENET", 130);
@@ -31,23 +29,15 @@ namespace NORLETO.Device.Locator
         protected override void DisplayDevice()
         {
             base.DisplayDevice();
-            txtManagementIP.Text = mDevice.ManagementIP;
             chkDHCP.Checked = mDevice.DHCP;
             chkDNS.Checked = mDevice.DNS;
             chkENET.Checked = mDevice.ENET;
             chkSecureMode.Checked = mDevice.SecureMode;
         }
 
-        protected override void ValidIps()
-        {
-            base.ValidIps();
-            if (!Program.IsValidIpAddress(txtManagementIP.Text)) throw new Exception("invalid management IP address");
-        }
-
         protected override void GetDevice()
         {
             base.GetDevice();
-            mDevice.ManagementIP = txtManagementIP.Text;
             mDevice.DHCP = chkDHCP.Checked;
             mDevice.DNS = chkDNS.Checked;
             mDevice.ENET = chkENET.Checked;

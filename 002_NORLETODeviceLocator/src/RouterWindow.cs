@@ -101,13 +101,12 @@ namespace NORLETO.Device.Locator
         {
             try
             {
-                // Only a click in column 8 opens the settings dialog, and it uses the first
-                // selected row.
+                // Only a click in column 8 opens the settings dialog, for the clicked row.
                 if (e.ColumnIndex == 8)
                 {
-                    IPDevice device = IPDevice.Copy((IPDevice)dataGridView1.SelectedRows[0].Tag);
+                    IPDevice device = IPDevice.Copy((IPDevice)dataGridView1.Rows[e.RowIndex].Tag);
                     // When the device has no IP, the address in cell 4 of the row is used.
-                    if (string.IsNullOrEmpty(device.IP)) device.IP = dataGridView1.SelectedRows[0].Cells[4].Value.ToString();
+                    if (string.IsNullOrEmpty(device.IP)) device.IP = dataGridView1.Rows[e.RowIndex].Cells[4].Value.ToString();
                     IPDeviceWindow configForm;
                     // Device types other than Norleto2 and Norleto3 get the generic
                     // IPDeviceWindow.
@@ -163,8 +162,7 @@ namespace NORLETO.Device.Locator
             catch (System.Exception exp)
             {
                 System.Console.WriteLine("{0}.{1}:{2}", GetType().FullName, System.Reflection.MethodBase.GetCurrentMethod().Name, exp.Message);
-                // Any failure, including a click with no selected row, is reported as a failed
-                // send.
+                // Any failure is reported as a failed send.
                 System.Windows.Forms.MessageBox.Show(string.Format("send command failed:{0}", exp.Message));
             }
         }

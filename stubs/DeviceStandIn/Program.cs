@@ -20,7 +20,7 @@ class DeviceStandIn
     // command offset, reply offset, length, first device type whose command carries the field
     static readonly int[][] Fields = { new[] { 26, 27, 4, 0 }, new[] { 30, 31, 4, 0 }, new[] { 34, 35, 4, 0 }, new[] { 58, 51, 16, 0 },
         new[] { 74, 67, 16, 0 }, new[] { 90, 103, 2, 2 }, new[] { 92, 105, 4, 2 }, new[] { 96, 109, 2, 2 }, new[] { 98, 111, 4, 2 },
-        new[] { 38, 39, 4, 3 }, new[] { 104, 102, 1, 3 }, new[] { 108, 288, 41, 4 }, new[] { 149, 329, 51, 5 }, new[] { 200, 380, 17, 7 } };
+        new[] { 104, 102, 1, 3 }, new[] { 108, 288, 41, 4 }, new[] { 149, 329, 51, 5 }, new[] { 200, 380, 17, 7 } };
 
     class Device { public int Type; public byte[] State; public UdpClient Socket; }
 

@@ -3,9 +3,10 @@ using System;
 namespace NORLETO.Axiom.Devices.Discovery.Protocols
 {
     /// <summary>
-    /// Adds the management IP and the flags byte (DHCP, DNS, ENET, secure mode) to the NORLETO2
-    /// command. NORLETO4 to 7 build their plain command here, through the virtual length and
-    /// header, before they add their fields and encrypt it.
+    /// Adds the flags byte (DHCP, DNS, ENET, secure mode) to the NORLETO2 command; the management
+    /// IP is read from the reply but not carried by the edit. NORLETO4 to 7 build their plain
+    /// command here, through the virtual length and header, before they add their fields and
+    /// encrypt it.
     /// </summary>
     class NORLETO3_Ver2_Protocol : NORLETO2_Protocol
     {
@@ -24,7 +25,6 @@ namespace NORLETO.Axiom.Devices.Discovery.Protocols
             byte[] cmd = base.GenerateCommandData(dev);
             byte flags = 0;
 
-            Array.Copy(IPDevice.IpToBytes(dev.ManagementIP), 0, cmd, 38, 4);
             if (dev.DHCP) flags = TurnBitOn(flags, 0);
             if (dev.DNS) flags = TurnBitOn(flags, 1);
             if (dev.ENET) flags = TurnBitOn(flags, 2);

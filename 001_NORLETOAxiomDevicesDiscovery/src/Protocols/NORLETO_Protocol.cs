@@ -12,9 +12,9 @@ namespace NORLETO.Axiom.Devices.Discovery.Protocols
     /// (bit 0 DHCP, 1 DNS, 2 ENET, 3 secure mode, 4 two-door), host port 103-104, LIF baud rate
     /// 105-108, LIF port 109-110, application bytes 111-114 and the RS-485 application lists
     /// 115-274 (one comma-separated list of 40 bytes per channel). A command starts with the same
-    /// header: MAC 20-25, IP 26-29, mask 30-33, gateway 34-37, management IP 38-41, password
-    /// 42-49, new password 50-57, name 58-73, location 74-89, host port 90-91, LIF baud rate 92-95,
-    /// LIF port 96-97, application bytes 98-101, reset 102 and flags 104, as in the reply.
+    /// header: MAC 20-25, IP 26-29, mask 30-33, gateway 34-37, password 42-49, new password
+    /// 50-57, name 58-73, location 74-89, host port 90-91, LIF baud rate 92-95, LIF port 96-97,
+    /// application bytes 98-101, reset 102 and flags 104, as in the reply.
     /// Numbers are big-endian, text is ASCII padded with zeros. NORLETO commands carry the network
     /// settings, name, location, passwords and reset; NORLETO2 and NORLETO3 add their own fields.
     /// </summary>
