@@ -19,7 +19,9 @@ namespace NORLETO.Tests
 
         public SearchTests() { System.Threading.Thread.Sleep(1500); }
 
-        public void Dispose() { standIn.Kill(); }
+        // Closing the main window ends the thread's message loop (Application.ExitThread); DoEvents
+        // takes that quit message, which would otherwise end the next test's first modal dialog.
+        public void Dispose() { standIn.Kill(); Application.DoEvents(); }
 
         internal static T Find<T>(Form f, string name) where T : Control { return (T)f.Controls.Find(name, true)[0]; }
 
