@@ -162,7 +162,8 @@ namespace NORLETO.Tests
             {
                 Find<CheckBox>(f, "chkIsAlive").Checked = true;
                 Find<TextBox>(f, "txtAlivPort").Text = "9000";
-                new[] { "127", "0", "0", "5" }.Select((t, i) => Find<TextBox>(f, "txtAlivIP" + (i + 1)).Text = t).ToList();
+                string[] address = { "127", "0", "0", "5" };
+                for (int i = 0; i < 4; i++) Find<TextBox>(f, "txtAlivIP" + (i + 1)).Text = address[i];
                 Find<TextBox>(f, "txtPassword").Text = "admin";
             });
             Assert.Equal(9000, ((IPDevice)row.Tag).IsAlivePort);
