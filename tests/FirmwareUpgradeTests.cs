@@ -20,7 +20,7 @@ namespace NORLETO.Tests
             new Random(5).NextBytes(data);
             File.WriteAllBytes(firmware, data);
             File.Delete(received);
-            var panel = Process.Start(new ProcessStartInfo("mono", string.Join(" ", Path.GetFullPath(dir + "/../../../../stubs/PanelStandIn/bin/Release/net48/PanelStandIn.exe"),
+            var panel = Process.Start(new ProcessStartInfo("mono", string.Join(" ", Root + "stubs/PanelStandIn/bin/Release/net48/PanelStandIn.exe",
                 "127.0.0.1", "5070", received)) { UseShellExecute = false });
             try
             {

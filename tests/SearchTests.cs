@@ -13,7 +13,7 @@ namespace NORLETO.Tests
     // network namespace.
     public class SearchTests : IDisposable
     {
-        private static readonly string Root = System.IO.Path.GetFullPath(System.IO.Path.GetDirectoryName(typeof(SearchTests).Assembly.Location) + "/../../../../");
+        internal static readonly string Root = System.IO.Path.GetFullPath(System.IO.Path.GetDirectoryName(typeof(SearchTests).Assembly.Location) + "/../../../../");
         private readonly Process standIn = Process.Start(new ProcessStartInfo("mono",
             Root + "stubs/DeviceStandIn/bin/Release/net48/DeviceStandIn.exe " + Root + "stubs/DeviceStandIn/devices.txt") { UseShellExecute = false });
 

@@ -54,10 +54,10 @@ class PanelStandIn
                     Send(stream, frame[0], 0x85);
                     break;
                 case 0x62:
-                    byte[] crc = Crc32.Hash(image.ToArray());
+                    byte[] received = image.ToArray(), crc = Crc32.Hash(received);
                     bool match = crc[1] == frame[4] && crc[0] == frame[5];
                     Console.WriteLine("verify: {0} bytes received, CRC {1}", image.Length, match ? "matches" : "differs");
-                    if (imageFile != null) File.WriteAllBytes(imageFile, image.ToArray());
+                    if (imageFile != null) File.WriteAllBytes(imageFile, received);
                     Send(stream, frame[0], 0x81);
                     Send(stream, frame[0], (byte)(match ? 0x8C : 0x8D));
                     break;
