@@ -1,5 +1,7 @@
 using System;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
 using NORLETO.Axiom.Devices.Discovery;
@@ -80,6 +82,21 @@ namespace NORLETO.Tests
             Assert.Equal(new byte[] { 0x1F, 0x91 }, cmd.Skip(152).Take(2));
             Assert.Equal(16, cmd[215]);
             Assert.Equal(3, cmd[216]);
+        }
+
+        [Fact]
+        public void AStopRightAfterStartEndsTheListening()
+        {
+            var listener = new LocalUdpListener("127.0.0.1", 5060);
+            int detected = 0;
+            listener.OnDeviceDetected += d => detected++;
+            listener.Start();
+            listener.Stop();
+            System.Threading.Thread.Sleep(300);
+            byte[] reply = Reply("NORLETO ACCESS3....", false);
+            using (var device = new UdpClient()) device.Send(reply, reply.Length, new IPEndPoint(IPAddress.Loopback, 5060));
+            System.Threading.Thread.Sleep(300);
+            Assert.Equal(0, detected);
         }
 
         [Fact]

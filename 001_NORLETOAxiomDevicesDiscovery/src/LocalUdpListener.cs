@@ -32,6 +32,8 @@ namespace NORLETO.Axiom.Devices.Discovery
 
         private int miPort;
 
+        private readonly object mLock = new object();
+
         #endregion
 
         #region Events
@@ -57,6 +59,10 @@ namespace NORLETO.Axiom.Devices.Discovery
                 this.groupEP = new IPEndPoint(IPAddress.Parse(this.LocalIP), miPort);
                 this.mUdpListener = new UdpClient(groupEP);
                 this.mUdpListener.EnableBroadcast = true;
+
+                // Clears any abort flag left from a previous scan, before the thread runs, so a
+                // Stop that follows at once is kept.
+                this.mbAbort = false;
 
                 // A background thread does not keep the process alive when the application exits.
                 var listenThread = new Thread(this.Listen);
@@ -107,8 +113,6 @@ namespace NORLETO.Axiom.Devices.Discovery
 
             byte[] arr = null;
 
-            // Clears any abort flag left from a previous scan.
-            this.mbAbort = false;
             int bytesLengthAvailable;
             var startTime = DateTime.Now;
 
@@ -139,6 +143,7 @@ namespace NORLETO.Axiom.Devices.Discovery
                         }
                         catch (Exception ex1)
                         {
+                            arr = null;
                             Console.WriteLine("{0}.{1}:{2}", this.GetType().FullName, MethodBase.GetCurrentMethod().Name, ex1.Message);
                         }
 
@@ -163,9 +168,12 @@ namespace NORLETO.Axiom.Devices.Discovery
             finally
             {
                 // Closing and nulling here, whatever ended the loop, lets Start bind the port
-                // again.
-                this.mUdpListener.Close();
-                this.mUdpListener = null;
+                // again. The lock keeps it from happening in the middle of a Send.
+                lock (this.mLock)
+                {
+                    this.mUdpListener.Close();
+                    this.mUdpListener = null;
+                }
             }
         }
 
@@ -174,6 +182,8 @@ namespace NORLETO.Axiom.Devices.Discovery
             var portsToScan = new List<IPEndPoint>();
             IPEndPoint endPoint = null;
 
+            // Held to the end, so Listen cannot close the socket between the sends.
+            Monitor.Enter(this.mLock);
             try
             {
                 endPoint = new IPEndPoint(string.IsNullOrEmpty(ip) ? IPAddress.Broadcast : IPAddress.Parse(ip), this.miPort);
@@ -213,6 +223,10 @@ namespace NORLETO.Axiom.Devices.Discovery
                 }
 
                 throw;
+            }
+            finally
+            {
+                Monitor.Exit(this.mLock);
             }
         }
 

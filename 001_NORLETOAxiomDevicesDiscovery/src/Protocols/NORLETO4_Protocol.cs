@@ -160,14 +160,14 @@ namespace NORLETO.Axiom.Devices.Discovery.Protocols
 
                 ICryptoTransform decryptTrans = aes.CreateDecryptor();
 
-                using (var ms = new MemoryStream(buffer))
+                using (var ms = new MemoryStream())
                 {
                     using (var cs = new CryptoStream(ms, decryptTrans, CryptoStreamMode.Write))
                     {
                         using (var bw = new BinaryWriter(cs))
                         {
                             cs.Write(buffer, 0, buffer.Length);
-                            cs.Flush();
+                            cs.FlushFinalBlock();
 
                             return ms.ToArray();
                         }

@@ -114,7 +114,7 @@ namespace NORLETO.Axiom.Devices.Discovery.Protocols
             byte[] data = new byte[40];
             Array.Copy(buffer, 340, data, 0, 40);
 
-            return Encoding.ASCII.GetString(data);
+            return Encoding.ASCII.GetString(data).TrimEnd('\0');
         }
     }
 }
