@@ -92,7 +92,7 @@ namespace NORLETO.Device.Locator
                 dataGridView1.Columns[iColCount - 1].Width = 60;
                 if (dataGridView1.Width > 200)
                 {
-                    for (int i = 1; i < iColCount; i++)
+                    for (int i = 1; i < iColCount - 1; i++)
                     {
                         // With 10 columns and a grid 800 wide, each column gets (800 - 60 - 60) /
                         // 8 - 5 = 80. With fewer than three columns the division throws, and the
@@ -181,7 +181,7 @@ namespace NORLETO.Device.Locator
         {
             try
             {
-                if (e.ColumnIndex == 8)
+                if (e.RowIndex >= 0 && e.ColumnIndex == 8)
                 {
                     IPDevice device = IPDevice.Copy((IPDevice)dataGridView1.Rows[e.RowIndex].Tag);
                     // A device without an IP falls back to the text of the IP Address column.
@@ -564,7 +564,9 @@ namespace NORLETO.Device.Locator
             try
             {
                 // An accessory reply is dropped when its MAC is already listed as a controller,
-                // which keeps the two grids disjoint.
+                // which keeps the two grids disjoint. The check runs on the UI thread, after the
+                // Invoke below.
+                if (!dgvOtherDevices.InvokeRequired)
                 foreach (DataGridViewRow row in dataGridView1.Rows)
                 {
                     IPDevice ipd = (row.Tag as IPDevice);

@@ -102,7 +102,7 @@ namespace NORLETO.Device.Locator
             try
             {
                 // Only a click in column 8 opens the settings dialog, for the clicked row.
-                if (e.ColumnIndex == 8)
+                if (e.RowIndex >= 0 && e.ColumnIndex == 8)
                 {
                     IPDevice device = IPDevice.Copy((IPDevice)dataGridView1.Rows[e.RowIndex].Tag);
                     // When the device has no IP, the address in cell 4 of the row is used.

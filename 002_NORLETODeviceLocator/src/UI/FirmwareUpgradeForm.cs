@@ -118,7 +118,19 @@ namespace NORLETO.Device.Locator.UI
         public async Task UpgradeFirmware(string address, int port, byte panelid, string filePath, byte pollAddress, CancellationToken cancelToken)
         {
             AxiomCRC crc32 = new AxiomCRC();
-            byte[] fileData = File.ReadAllBytes(filePath);
+            byte[] fileData;
+
+            try
+            {
+                fileData = File.ReadAllBytes(filePath);
+            }
+            catch (Exception ex)
+            {
+                UpdateDisplay(ex.Message);
+
+                return;
+            }
+
             byte[] fileCRC = crc32.GetCRCALL(fileData);
             List<byte[]> messageDB = GenerateFirmwareUpgradePlan(fileData, panelid, 0x61);
 
@@ -127,7 +139,17 @@ namespace NORLETO.Device.Locator.UI
             timer.Restart();
 
             AxiomSocket AxiomNetwork = new AxiomSocket(address, port, crc32, 10000, 10000);
-            await AxiomNetwork.OpenSocketAsync();
+
+            try
+            {
+                await AxiomNetwork.OpenSocketAsync();
+            }
+            catch (Exception ex)
+            {
+                UpdateDisplay("No response! Upgrade Failed!");
+
+                return;
+            }
 
             byte[] responseData;
 
@@ -137,6 +159,7 @@ namespace NORLETO.Device.Locator.UI
             }
             catch (Exception ex)
             {
+                AxiomNetwork.CloseSocket();
                 UpdateDisplay("No response! Upgrade Failed!");
 
                 return;
@@ -151,6 +174,7 @@ namespace NORLETO.Device.Locator.UI
             }
             catch (Exception ex)
             {
+                AxiomNetwork.CloseSocket();
                 UpdateDisplay("No response! Upgrade Failed!");
 
                 return;
@@ -160,7 +184,17 @@ namespace NORLETO.Device.Locator.UI
             // only sent if byte 1 of it is 0x8A.
             OutputMessage("dwdmWaitingInitialization");
 
-            responseData = await AxiomNetwork.ReadCommandResponse();
+            try
+            {
+                responseData = await AxiomNetwork.ReadCommandResponse();
+            }
+            catch (Exception ex)
+            {
+                AxiomNetwork.CloseSocket();
+                UpdateDisplay("No response! Upgrade Failed!");
+
+                return;
+            }
 
             Console.WriteLine("init response: " + BitConverter.ToString(responseData));
 
@@ -172,6 +206,7 @@ namespace NORLETO.Device.Locator.UI
                 }
                 catch (Exception ex)
                 {
+                    AxiomNetwork.CloseSocket();
                     UpdateDisplay( "No response! Upgrade Failed!");
 
                     return;
@@ -219,7 +254,8 @@ namespace NORLETO.Device.Locator.UI
                             int index = BitConverter.ToInt32(tempdata, 0);
 
                             // Either 0x85 or 0x81 in byte 1 is accepted as an acknowledgement. Any
-                            // other reply retries the same packet, up to three sends.
+                            // other reply retries the same packet, up to three sends; after the
+                            // third the upgrade fails.
                             if (responseData[1] == 0x85 || responseData[1] == 0x81)
                             {
                                 //found response, break out of check loop
@@ -232,15 +268,25 @@ namespace NORLETO.Device.Locator.UI
                         }
                         catch (Exception ex)
                         {
+                            AxiomNetwork.CloseSocket();
                             UpdateDisplay( "No response! Upgrade Failed!");
 
                             return;
                         }
                     }
+
+                    if (i == 3)
+                    {
+                        AxiomNetwork.CloseSocket();
+                        UpdateDisplay("No response! Upgrade Failed!");
+
+                        return;
+                    }
                 }
             }
             else
             {
+                AxiomNetwork.CloseSocket();
                 UpdateDisplay("No response! Upgrade Failed!");
 
                 return;
@@ -255,6 +301,7 @@ namespace NORLETO.Device.Locator.UI
             }
             catch (Exception ex)
             {
+                AxiomNetwork.CloseSocket();
                 UpdateDisplay("No response! Upgrade Failed!");
 
                 return;
@@ -263,7 +310,17 @@ namespace NORLETO.Device.Locator.UI
             if (responseData[1] == 0x81)
             {
                 //CHECK for CRC again 8C PASS  8D FAIL
-                responseData = await AxiomNetwork.ReadCommandResponse();
+                try
+                {
+                    responseData = await AxiomNetwork.ReadCommandResponse();
+                }
+                catch (Exception ex)
+                {
+                    AxiomNetwork.CloseSocket();
+                    UpdateDisplay("No response! Upgrade Failed!");
+
+                    return;
+                }
 
                 Console.WriteLine("crc response: " + BitConverter.ToString(responseData));
 
