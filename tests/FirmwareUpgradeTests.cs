@@ -41,16 +41,23 @@ namespace NORLETO.Tests
                 Find<Button>(form, "btnUpgrade").PerformClick();
                 Assert.Equal("Port invalid must be between 1 and 65535", message());
 
-                Find<TextBox>(form, "txtPort").Text = "5070";
-                Find<Button>(form, "btnUpgrade").PerformClick();
-                var display = Find<ListBox>(form, "lstDisplay");
-                var sw = Stopwatch.StartNew();
-                while (Find<Button>(form, "btnUpgrade").Enabled == false && sw.ElapsedMilliseconds < 20000) Pump(100);
-                Assert.Equal("Firmware upgrade completed Successfully!", display.Items[0]);
+                Assert.Equal("Firmware upgrade completed Successfully!", Upgrade(form, 5070, firmware));
                 Assert.Equal(data, File.ReadAllBytes(received));
                 form.Close();
             }
             finally { panel.Kill(); }
+        }
+
+        // Upgrades from file through the port, waits for the Upgrade button to come back and
+        // returns the first line shown.
+        private static object Upgrade(Form form, int port, string file)
+        {
+            Find<TextBox>(form, "txtPort").Text = port.ToString();
+            Find<TextBox>(form, "txtFile").Text = file;
+            Find<Button>(form, "btnUpgrade").PerformClick();
+            var sw = Stopwatch.StartNew();
+            while (Find<Button>(form, "btnUpgrade").Enabled == false && sw.ElapsedMilliseconds < 20000) Pump(100);
+            return Find<ListBox>(form, "lstDisplay").Items[0];
         }
 
         // A panel on loopback that answers as the panel stand-in does, except that it answers
@@ -91,24 +98,15 @@ namespace NORLETO.Tests
             form.Show();
             Find<TextBox>(form, "txtIP").Text = "127.0.0.1";
             Find<TextBox>(form, "txtAddress").Text = "1";
-            Func<int, string, object> upgrade = (port, file) =>
-            {
-                Find<TextBox>(form, "txtPort").Text = port.ToString();
-                Find<TextBox>(form, "txtFile").Text = file;
-                Find<Button>(form, "btnUpgrade").PerformClick();
-                var sw = Stopwatch.StartNew();
-                while (Find<Button>(form, "btnUpgrade").Enabled == false && sw.ElapsedMilliseconds < 20000) Pump(100);
-                return Find<ListBox>(form, "lstDisplay").Items[0];
-            };
 
-            Assert.Contains("missing.norleto", (string)upgrade(5071, Path.Combine(dir, "missing.norleto")));
-            Assert.Equal("No response! Upgrade Failed!", upgrade(5071, firmware));
+            Assert.Contains("missing.norleto", (string)Upgrade(form, 5071, Path.Combine(dir, "missing.norleto")));
+            Assert.Equal("No response! Upgrade Failed!", Upgrade(form, 5071, firmware));
             Panel(5072, 0x60, 0x81, 0);
-            Assert.Equal("No response! Upgrade Failed!", upgrade(5072, firmware));
+            Assert.Equal("No response! Upgrade Failed!", Upgrade(form, 5072, firmware));
             Panel(5073, 0x61, 0x86);
-            Assert.Equal("No response! Upgrade Failed!", upgrade(5073, firmware));
+            Assert.Equal("No response! Upgrade Failed!", Upgrade(form, 5073, firmware));
             Panel(5074, 0x62, 0x81, 0);
-            Assert.Equal("No response! Upgrade Failed!", upgrade(5074, firmware));
+            Assert.Equal("No response! Upgrade Failed!", Upgrade(form, 5074, firmware));
             form.Close();
         }
     }
