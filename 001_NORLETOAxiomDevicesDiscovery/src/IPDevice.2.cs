@@ -180,7 +180,7 @@ namespace NORLETO.Axiom.Devices.Discovery
         /// The message is zero-padded to 19 bytes. A message longer than 19 bytes makes Array.Copy
         /// throw.
         /// </summary>
-        public static byte[] GetBroadastMessage(string msg) 
+        public static byte[] GetBroadcastMessage(string msg) 
         {
             byte[] tmp = System.Text.Encoding.ASCII.GetBytes(msg);
             var b = new byte[19];

@@ -314,7 +314,7 @@ namespace NORLETO.Axiom.Devices.Discovery
         /// 15-character message fills bytes 0 to 14 and leaves 15 to 18 zero. A message longer than
         /// 19 bytes makes Array.Copy throw.
         /// </summary>
-        public static byte[] GetBroadastMessage(string msg)
+        public static byte[] GetBroadcastMessage(string msg)
         {
             var bytesMsg = Encoding.ASCII.GetBytes(msg);
             var sendBytes = new byte[19];
@@ -323,7 +323,7 @@ namespace NORLETO.Axiom.Devices.Discovery
         }
 
         /// <summary>
-        /// Same layout as GetBroadastMessage with a fixed header: its 15 characters fill bytes 0 to
+        /// Same layout as GetBroadcastMessage with a fixed header: its 15 characters fill bytes 0 to
         /// 14 and the last four bytes stay zero.
         /// </summary>
         public static byte[] GetChiyuBroadcastMessage()

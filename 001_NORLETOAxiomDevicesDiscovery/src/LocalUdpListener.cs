@@ -118,7 +118,7 @@ namespace NORLETO.Axiom.Devices.Discovery
 
             // The timeout counts from the start of listening, not from the last reply, so replies
             // arriving after it are not read. It is 3000 ms unless configured.
-            var timeout = GetBroadcatTimeout();
+            var timeout = GetBroadcastTimeout();
             try
             {
                 while (!this.mbAbort)
@@ -237,7 +237,7 @@ namespace NORLETO.Axiom.Devices.Discovery
         /// A missing key or a non-numeric value makes int.Parse throw; either way the fallback of
         /// 3000 ms is used.
         /// </summary>
-        public static int GetBroadcatTimeout()
+        public static int GetBroadcastTimeout()
         {
             int startTimeout;
             try

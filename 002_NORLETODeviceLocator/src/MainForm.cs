@@ -76,7 +76,7 @@ namespace NORLETO.Device.Locator
 
                 // The broadcast timeout drives the one-shot timer that turns the Search button
                 // back on.
-                timer1.Interval = LocalUdpListener.GetBroadcatTimeout();
+                timer1.Interval = LocalUdpListener.GetBroadcastTimeout();
             }
             catch (Exception ex)
             {

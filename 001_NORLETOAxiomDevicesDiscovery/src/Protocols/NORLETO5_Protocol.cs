@@ -29,9 +29,9 @@ namespace NORLETO.Axiom.Devices.Discovery.Protocols
             Array.Copy(domainStr, domain, domainStr.Length > 40 ? 40 : domainStr.Length);
             Array.Copy(domain, 0, data, 160, 40);
 
-            byte[] signiture = Encoding.ASCII.GetBytes("NORLETO ACCESS5....");
+            byte[] signature = Encoding.ASCII.GetBytes("NORLETO ACCESS5....");
 
-            Array.Copy(signiture, 0, data, 0, signiture.Length);
+            Array.Copy(signature, 0, data, 0, signature.Length);
 
             return data;
         }

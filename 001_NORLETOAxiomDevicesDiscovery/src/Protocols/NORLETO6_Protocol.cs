@@ -23,10 +23,10 @@ namespace NORLETO.Axiom.Devices.Discovery.Protocols
 
             data[104] = acc;
 
-            //set new signiture only, we use the CDP class to format 5 by default, so need to format it for 6 device
-            byte[] signiture = Encoding.ASCII.GetBytes("NORLETO ACCESS6....");
+            //set new signature only, we use the CDP class to format 5 by default, so need to format it for 6 device
+            byte[] signature = Encoding.ASCII.GetBytes("NORLETO ACCESS6....");
 
-            Array.Copy(signiture, 0, data, 0, signiture.Length);
+            Array.Copy(signature, 0, data, 0, signature.Length);
 
             return data;
         }

@@ -16,10 +16,10 @@ namespace NORLETO.Axiom.Devices.Discovery.Protocols
 
             cmd[216] = device.numOfRSIHubs;
 
-            //set new signiture only, we use the CDP class to format 5 by default, so need to format it for 7 device
-            byte[] signiture = Encoding.ASCII.GetBytes("NORLETO ACCESS7....");
+            //set new signature only, we use the CDP class to format 5 by default, so need to format it for 7 device
+            byte[] signature = Encoding.ASCII.GetBytes("NORLETO ACCESS7....");
 
-            Array.Copy(signiture, 0, cmd, 0, signiture.Length); 
+            Array.Copy(signature, 0, cmd, 0, signature.Length); 
 
             return cmd;
         }
