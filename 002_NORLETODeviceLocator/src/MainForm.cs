@@ -60,14 +60,12 @@ namespace NORLETO.Device.Locator
                     // There is one listener per card on port 5050, and it stays stopped until a
                     // search calls Start.
                     var udp = new LocalUdpListener(x.IP, 5050);
-                    udp.OnDeviceDetected += new DeviceDetectedDelegate(mDevicesDiscoveryService_OnDeviceDetected);
+                    udp.OnDeviceDetected += new DeviceDetectedDelegate(udpListener_OnDeviceDetected);
                     mUdpListeners.Add(udp);
                 });
                 textBox1.Text = sb.ToString();
 
-                var v = Assembly.GetEntryAssembly().GetName().Version;
-                var dt = new DateTime(2000, 1, 1).Add(new TimeSpan(Convert.ToInt64(v.Build) * 24 * 60 * 60 * 10000000 + Convert.ToInt64(v.Revision) * 2 * 1000 * 10000));
-                dt =new FileInfo( Assembly.GetExecutingAssembly().Location).LastWriteTime;
+                var dt = new FileInfo(Assembly.GetExecutingAssembly().Location).LastWriteTime;
 
                 textBox1.AppendText(Environment.NewLine + string.Format("build date: {0:yyyy MM dd: HH mm ss}", dt));
                 textBox1.AppendText(Environment.NewLine + string.Format("firmware: {0}", IProtocol.FirmwareVersion()));
@@ -187,26 +185,26 @@ namespace NORLETO.Device.Locator
                     // A device without an IP falls back to the text of the IP Address column.
                     if (string.IsNullOrEmpty(device.IP))
                         device.IP = dataGridView1.Rows[e.RowIndex].Cells[4].Value.ToString();
-                    IPDeviceWindow windows;
+                    IPDeviceWindow window;
                     switch (device.DeviceType)
                     {
                         case eDeviceType.Norleto2System:
-                            windows = new Norleto2DeviceWindow();
+                            window = new Norleto2DeviceWindow();
                             break;
                         case eDeviceType.Norleto3System:
-                            windows = new Norleto3DeviceWindow();
+                            window = new Norleto3DeviceWindow();
                             break;
                         case eDeviceType.Norleto5:
-                            windows = new Norleto5DeviceWindow();
+                            window = new Norleto5DeviceWindow();
                             break;
                         case eDeviceType.Norleto6:
-                            windows = new Norleto6DeviceWindow();
+                            window = new Norleto6DeviceWindow();
                             break;
                         case eDeviceType.Norleto7:
-                            windows = new Norleto7DeviceWindow();
+                            window = new Norleto7DeviceWindow();
                             break;
                         default:
-                            windows = new IPDeviceWindow();
+                            window = new IPDeviceWindow();
                             break;
                     }
 
@@ -215,8 +213,8 @@ namespace NORLETO.Device.Locator
                     // keeps the old address until the device confirms.
                     var preIp = device.IP;
 
-                    windows.Device = device;
-                    if (windows.ShowDialog() == DialogResult.OK)
+                    window.Device = device;
+                    if (window.ShowDialog() == DialogResult.OK)
                     {
                         // The listener is picked by the first three octets of the device's source
                         // address. If none matches, the command goes out through every listener,
@@ -224,11 +222,11 @@ namespace NORLETO.Device.Locator
                         var udp = GetListener(device.SourceIp);
                         if (udp == null)
                         {
-                            foreach (LocalUdpListener der in mUdpListeners)
+                            foreach (LocalUdpListener listener in mUdpListeners)
                             {
                                 try
                                 {
-                                    der.Send(null, windows.Device.GenerateCommandData());
+                                    listener.Send(null, window.Device.GenerateCommandData());
                                 }
                                 catch
                                 { }
@@ -236,15 +234,15 @@ namespace NORLETO.Device.Locator
                         }
                         else
                         {
-                            udp.Send(null, windows.Device.GenerateCommandData());
+                            udp.Send(null, window.Device.GenerateCommandData());
                         }
 
-                        device.NewIP = windows.Device.IP;
+                        device.NewIP = window.Device.IP;
                         device.IP = preIp;
                         // The grid's Tag keeps the edited device for UpdateDevice. A Norleto
                         // device that confirms with code 3 gets this copy as its row tag, and then
                         // the Tag is cleared.
-                        dataGridView1.Tag = IPDevice.Copy(windows.Device);
+                        dataGridView1.Tag = IPDevice.Copy(window.Device);
                         dataGridView1.Rows[e.RowIndex].Cells["Status"].Value = "waiting for confirmation...";
                     }
                 }
@@ -259,7 +257,7 @@ namespace NORLETO.Device.Locator
         /// Replies come from the listeners. The update methods below call Invoke on the grids when
         /// they are reached off the UI thread.
         /// </summary>
-        private void mDevicesDiscoveryService_OnDeviceDetected(IPDevice ipDevice)
+        private void udpListener_OnDeviceDetected(IPDevice ipDevice)
         {
             if (ipDevice == null)
                 return;
@@ -275,26 +273,26 @@ namespace NORLETO.Device.Locator
         private void AddDevice(IPDevice ipDevice)
         {
             // The index is the row count plus one, so numbering starts at 1.
-            int num = dataGridView1.Rows.Add(ipDevice.ToArray(dataGridView1.Rows.Count + 1));
-            dataGridView1.Rows[num].Tag = ipDevice;
+            int rowIndex = dataGridView1.Rows.Add(ipDevice.ToArray(dataGridView1.Rows.Count + 1));
+            dataGridView1.Rows[rowIndex].Tag = ipDevice;
             if (ipDevice.DeviceType == eDeviceType.Norleto3System)
             {
                 // Only Norleto3System rows get an edit button. Other types get an icon and their
                 // type in Status.
-                DataGridViewButtonCell cell = (DataGridViewButtonCell)dataGridView1.Rows[num].Cells[8];
+                DataGridViewButtonCell cell = (DataGridViewButtonCell)dataGridView1.Rows[rowIndex].Cells[8];
                 cell.Value = "edit";
             }
             else
             {
-                dataGridView1.Rows[num].Cells[8] = new DataGridViewImageCell();
+                dataGridView1.Rows[rowIndex].Cells[8] = new DataGridViewImageCell();
                 var executingAssembly = Assembly.GetExecutingAssembly();
                 // The resource name must match the embedded path. A wrong name gives a null
                 // stream, and the exception ends in UpdateDataGridView's catch, so the accessory
                 // rows are not removed.
                 Stream manifestResourceStream = executingAssembly.GetManifestResourceStream("NORLETO.Device.Locator.UI.exm.jpg");
-                dataGridView1.Rows[num].Cells[8].Value = Image.FromStream(manifestResourceStream);
-                dataGridView1.Rows[num].Cells[8].ToolTipText = "firmware upgrade required";
-                dataGridView1.Rows[num].Cells[9].Value = string.Format("({0})", ipDevice.DeviceType);
+                dataGridView1.Rows[rowIndex].Cells[8].Value = Image.FromStream(manifestResourceStream);
+                dataGridView1.Rows[rowIndex].Cells[8].ToolTipText = "firmware upgrade required";
+                dataGridView1.Rows[rowIndex].Cells[9].Value = string.Format("({0})", ipDevice.DeviceType);
             }
 
             // A device found as a controller is taken off the Accessories grid, matched by MAC
@@ -375,7 +373,7 @@ namespace NORLETO.Device.Locator
 
         private void UpdateDataGridView(IPDevice ipDevice)
         {
-            bool flag = false;
+            bool found = false;
             IPDevice device = null;
             try
             {
@@ -384,7 +382,7 @@ namespace NORLETO.Device.Locator
                     foreach (DataGridViewRow row in dataGridView1.Rows)
                     {
                         device = null;
-                        flag = false;
+                        found = false;
                         IPDevice tag = row.Tag as IPDevice;
                         // Only the first row with the same MAC counts. device stays non-null only
                         // when the new reply IsSmarterThan the stored one, so other repeat replies
@@ -392,14 +390,14 @@ namespace NORLETO.Device.Locator
                         if (tag != null && tag.MacAddress == ipDevice.MacAddress)
                         {
                             device = IPDevice.Copy(tag);
-                            flag = true;
+                            found = true;
                             if (ipDevice.IsSmarterThan(device))
                                 break;
                             device = null;
                             break;
                         }
                     }
-                    if (!flag)
+                    if (!found)
                     {
                         this.AddDevice(ipDevice);
                     }
@@ -487,10 +485,10 @@ namespace NORLETO.Device.Locator
             {
                 string[] item = ip.Split('.');
                 if (item.Length != 4) return false;
-                byte num = 0;
+                byte octet = 0;
                 for (int i = 0; i < 4; i++)
                 {
-                    if (!byte.TryParse(item[i], out num))
+                    if (!byte.TryParse(item[i], out octet))
                     {
                         return false;
                     }
@@ -596,10 +594,10 @@ namespace NORLETO.Device.Locator
 
                     if (device == null)
                     {
-                        int num = dgvOtherDevices.Rows.Add(ipDevice.ToArray(dgvOtherDevices.Rows.Count + 1));
-                        DataGridViewButtonCell cell = (DataGridViewButtonCell)dgvOtherDevices.Rows[num].Cells[8];
+                        int rowIndex = dgvOtherDevices.Rows.Add(ipDevice.ToArray(dgvOtherDevices.Rows.Count + 1));
+                        DataGridViewButtonCell cell = (DataGridViewButtonCell)dgvOtherDevices.Rows[rowIndex].Cells[8];
                         cell.Value = "connect";
-                        dgvOtherDevices.Rows[num].Tag = ipDevice;
+                        dgvOtherDevices.Rows[rowIndex].Tag = ipDevice;
                     }
 
                 }
