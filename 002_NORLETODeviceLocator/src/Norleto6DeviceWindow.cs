@@ -19,7 +19,7 @@ namespace NORLETO.Device.Locator
         protected override void DisplayDevice()
         {
             base.DisplayDevice();
-            this.chk2Door.Checked = Device.TwoDoor == true;
+            this.chk2Door.Checked = Device.TwoDoor;
         }
 
         /// <summary>
@@ -32,7 +32,7 @@ namespace NORLETO.Device.Locator
             {
                 base.GetDevice();
 
-                mDevice.TwoDoor = ((this.chk2Door.Checked == true ? 1 : 0)) == 1;
+                mDevice.TwoDoor = this.chk2Door.Checked;
             }
             catch (System.Exception e)
             {

@@ -72,9 +72,9 @@ namespace NORLETO.Device.Locator
 
             try
             {
-                string[] CURRENT_NETWORK = AppChannelText();
+                string[] appChannels = AppChannelText();
 
-                if (CURRENT_NETWORK[0].ToLower().Trim() == "rsi" || CURRENT_NETWORK[1].ToLower().Trim() == "rsi" || CURRENT_NETWORK[2].ToLower().Trim() == "rsi")
+                if (appChannels[0].ToLower().Trim() == "rsi" || appChannels[1].ToLower().Trim() == "rsi" || appChannels[2].ToLower().Trim() == "rsi")
                 {
                     this.btnSetRSITable.Visible = true;
                 }

@@ -164,13 +164,10 @@ namespace NORLETO.Axiom.Devices.Discovery.Protocols
                 {
                     using (var cs = new CryptoStream(ms, decryptTrans, CryptoStreamMode.Write))
                     {
-                        using (var bw = new BinaryWriter(cs))
-                        {
-                            cs.Write(buffer, 0, buffer.Length);
-                            cs.FlushFinalBlock();
+                        cs.Write(buffer, 0, buffer.Length);
+                        cs.FlushFinalBlock();
 
-                            return ms.ToArray();
-                        }
+                        return ms.ToArray();
                     }
                 }
 

@@ -243,16 +243,6 @@ namespace NORLETO.Device.Locator.UI
                         {
                             responseData = await AxiomNetwork.SendCommand(db);
 
-                            // Reads bytes 4 to 7 back in reverse order to rebuild the packet's
-                            // file offset.
-                            byte[] tempdata = new byte[4];
-                            tempdata[0] = db[7];
-                            tempdata[1] = db[6];
-                            tempdata[2] = db[5];
-                            tempdata[3] = db[4];
-
-                            int index = BitConverter.ToInt32(tempdata, 0);
-
                             // Either 0x85 or 0x81 in byte 1 is accepted as an acknowledgement. Any
                             // other reply retries the same packet, up to three sends; after the
                             // third the upgrade fails.
