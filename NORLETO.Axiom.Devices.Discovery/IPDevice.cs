@@ -138,7 +138,6 @@ namespace NORLETO.Axiom.Devices.Discovery
             copyDevice.IP = device.IP;
             copyDevice.DeviceName = device.DeviceName;
             copyDevice.Location = device.Location;
-            copyDevice.IP = device.IP;
             copyDevice.SubnetMask = device.SubnetMask;
             copyDevice.GateWay = device.GateWay;
             copyDevice.MacAddress = device.MacAddress;
@@ -203,8 +202,6 @@ namespace NORLETO.Axiom.Devices.Discovery
             // Stores the bytes as received, before Decrypt, because arr is later replaced by the
             // decrypted copy.
             this.ResponseBuffer = arr;
-            var i = 0;
-            var count = 20;
             try
             {
                 if (arr.Length == 512 || arr.Length == 340)
@@ -212,7 +209,7 @@ namespace NORLETO.Axiom.Devices.Discovery
                     // The protocol is chosen from the first 20 bytes read as ASCII. StartsWith
                     // lets the 15-character Chiyu header match even when the rest of those 20
                     // bytes hold other data.
-                    var headerString = Encoding.ASCII.GetString(arr, i, count);
+                    var headerString = Encoding.ASCII.GetString(arr, 0, 20);
 
                     IProtocol protocol = null;
 
@@ -370,7 +367,7 @@ namespace NORLETO.Axiom.Devices.Discovery
             // The cast keeps only the low 8 bits of each Next() value, giving one random byte per
             // slot.
             for (int i = 0; i < 4; i++) rndBytes[i] = (byte)NORLETO4_Protocol.Rnd.Next();
-            byte[] encryptedBytes;
+            byte[] plainBytes;
             
             // Only 15 header bytes are copied, so byte 15 stays zero and bytes 0 to 14 are the
             // same in the version 4 to 7 probes.
@@ -379,10 +376,10 @@ namespace NORLETO.Axiom.Devices.Discovery
 
             // 168 - 40 = 128 bytes starting at offset 20, still all zero when copied, so the
             // plaintext is 128 zero bytes. The last 20 bytes of the probe are outside it.
-            encryptedBytes = new byte[sendBytes.Length - 40];
-            Array.Copy(sendBytes, 20, encryptedBytes, 0, encryptedBytes.Length);
+            plainBytes = new byte[sendBytes.Length - 40];
+            Array.Copy(sendBytes, 20, plainBytes, 0, plainBytes.Length);
 
-            var outBytes = NORLETO4_Protocol.Encrypt_Aes(encryptedBytes, rndBytes);
+            var outBytes = NORLETO4_Protocol.Encrypt_Aes(plainBytes, rndBytes);
 
             // The ciphertext overwrites the probe from offset 20. If Encrypt_Aes returned more
             // than 148 bytes, Array.Copy would throw.
@@ -402,15 +399,15 @@ namespace NORLETO.Axiom.Devices.Discovery
             var sendBytes = new byte[168];
             var rndBytes = new byte[4];
             for (int i = 0; i < 4; i++) rndBytes[i] = (byte)NORLETO4_Protocol.Rnd.Next();
-            byte[] encryptedBytes;
+            byte[] plainBytes;
 
             Array.Copy(bytesMsg, sendBytes, 15);
             Array.Copy(rndBytes, 0, sendBytes, 16, rndBytes.Length);
 
-            encryptedBytes = new byte[sendBytes.Length - 40];
-            Array.Copy(sendBytes, 20, encryptedBytes, 0, encryptedBytes.Length);
+            plainBytes = new byte[sendBytes.Length - 40];
+            Array.Copy(sendBytes, 20, plainBytes, 0, plainBytes.Length);
 
-            var outBytes = NORLETO4_Protocol.Encrypt_Aes(encryptedBytes, rndBytes);
+            var outBytes = NORLETO4_Protocol.Encrypt_Aes(plainBytes, rndBytes);
 
             Array.Copy(outBytes, 0, sendBytes, 20, outBytes.Length);
 
@@ -427,15 +424,15 @@ namespace NORLETO.Axiom.Devices.Discovery
             var sendBytes = new byte[168];
             var rndBytes = new byte[4];
             for (int i = 0; i < 4; i++) rndBytes[i] = (byte)NORLETO4_Protocol.Rnd.Next();
-            byte[] encryptedBytes;
+            byte[] plainBytes;
 
             Array.Copy(bytesMsg, sendBytes, 15);
             Array.Copy(rndBytes, 0, sendBytes, 16, rndBytes.Length);
 
-            encryptedBytes = new byte[sendBytes.Length - 40];
-            Array.Copy(sendBytes, 20, encryptedBytes, 0, encryptedBytes.Length);
+            plainBytes = new byte[sendBytes.Length - 40];
+            Array.Copy(sendBytes, 20, plainBytes, 0, plainBytes.Length);
 
-            var outBytes = NORLETO4_Protocol.Encrypt_Aes(encryptedBytes, rndBytes);
+            var outBytes = NORLETO4_Protocol.Encrypt_Aes(plainBytes, rndBytes);
 
             Array.Copy(outBytes, 0, sendBytes, 20, outBytes.Length);
 
@@ -451,15 +448,15 @@ namespace NORLETO.Axiom.Devices.Discovery
             var sendBytes = new byte[168];
             var rndBytes = new byte[4];
             for (int i = 0; i < 4; i++) rndBytes[i] = (byte)NORLETO4_Protocol.Rnd.Next();
-            byte[] encryptedBytes;
+            byte[] plainBytes;
 
             Array.Copy(bytesMsg, sendBytes, 15);
             Array.Copy(rndBytes, 0, sendBytes, 16, rndBytes.Length);
 
-            encryptedBytes = new byte[sendBytes.Length - 40];
-            Array.Copy(sendBytes, 20, encryptedBytes, 0, encryptedBytes.Length);
+            plainBytes = new byte[sendBytes.Length - 40];
+            Array.Copy(sendBytes, 20, plainBytes, 0, plainBytes.Length);
 
-            var outBytes = NORLETO4_Protocol.Encrypt_Aes(encryptedBytes, rndBytes);
+            var outBytes = NORLETO4_Protocol.Encrypt_Aes(plainBytes, rndBytes);
 
             Array.Copy(outBytes, 0, sendBytes, 20, outBytes.Length);
 

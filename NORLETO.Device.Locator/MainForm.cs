@@ -44,8 +44,8 @@ namespace NORLETO.Device.Locator
                 {
                     mNetworkCards.ForEach(x =>
                     {
-                        string[] arr = x.IP.Split('.');
-                        cboNetwork.Items.Add(string.Format("{0}.{1}.{2}.0", arr[0], arr[1], arr[2]));
+                        string[] octets = x.IP.Split('.');
+                        cboNetwork.Items.Add(string.Format("{0}.{1}.{2}.0", octets[0], octets[1], octets[2]));
                     });
                     cboNetwork.SelectedIndex = 0;
                 }
@@ -463,9 +463,9 @@ namespace NORLETO.Device.Locator
                     // search is refused.
                     var udp = GetListener(cboNetwork.Text);
                     if (udp == null) throw new Exception("IP address is out of range");
-                    string[] item = cboNetwork.Text.Split('.');
+                    string[] octets = cboNetwork.Text.Split('.');
                     udp.Start();
-                    BroadcastMessage(udp, int.Parse(item[3]) > 0 ? cboNetwork.Text : "");
+                    BroadcastMessage(udp, int.Parse(octets[3]) > 0 ? cboNetwork.Text : "");
                 }
             }
             catch (Exception ex)
@@ -483,12 +483,12 @@ namespace NORLETO.Device.Locator
         {
             try
             {
-                string[] item = ip.Split('.');
-                if (item.Length != 4) return false;
+                string[] octets = ip.Split('.');
+                if (octets.Length != 4) return false;
                 byte octet = 0;
                 for (int i = 0; i < 4; i++)
                 {
-                    if (!byte.TryParse(item[i], out octet))
+                    if (!byte.TryParse(octets[i], out octet))
                     {
                         return false;
                     }
@@ -511,8 +511,8 @@ namespace NORLETO.Device.Locator
                 var destination = ip.Split('.');
                 foreach (var item in mUdpListeners)
                 {
-                    var tmp = item.LocalIP.Split('.');
-                    if (destination[0] == tmp[0] && destination[1] == tmp[1] && destination[2] == tmp[2])
+                    var local = item.LocalIP.Split('.');
+                    if (destination[0] == local[0] && destination[1] == local[1] && destination[2] == local[2])
                         return item;
                 }
             }
